@@ -20,4 +20,11 @@ namespace TorveBex.MultiPlug.Extension.Version1.WebViews
         
         ContextPost Context { get; set; }
     }
+
+    /// <summary>
+    /// What a post handler answers; PostResponseBase implements it.
+    /// </summary>
+    public interface IPostResponse
+    {
+    }
 }
