@@ -1,4 +1,3 @@
-using SharpCaster.Models.MediaStatus;
 using System.Collections.Generic;
 using System.Linq;
 
