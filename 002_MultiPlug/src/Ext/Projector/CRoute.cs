@@ -1,6 +1,5 @@
 using MultiPlug.Base.Exchange;
 using MultiPlug.Ext.Projector.Models;
-using System.Text.RegularExpressions;
 
 namespace MultiPlug.Ext.Projector
 {

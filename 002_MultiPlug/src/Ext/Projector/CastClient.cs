@@ -72,6 +72,7 @@ namespace MultiPlug.Ext.Projector
         public CastClient(ChromecastView theData)
         {
             m_Data = theData;
+            m_client.ConnectedChanged += ChromeCastClient_Connected;
         }
 
         /// <summary>
@@ -157,6 +158,11 @@ namespace MultiPlug.Ext.Projector
         {
             if (Properties.DeviceUri != null && AutoConnect && AppUrl != "")
             {
+                if (m_client == null)
+                {
+                    m_client = new ChromeCastClient();
+                    m_client.ConnectedChanged += ChromeCastClient_Connected;
+                }
                 if (!m_client.Connected)
                 {
                     m_client.AppUrl = AppUrl;
@@ -199,7 +205,9 @@ namespace MultiPlug.Ext.Projector
             {
                 if(_controller != null)
                 {
-                    Task.Run(() => { return _controller.StopApplication(); });
+                    // Taken now: the disconnect below clears _controller before the task runs.
+                    var Controller = _controller;
+                    Task.Run(() => { return Controller.StopApplication(); });
                     m_client.Connected = false;
                 }
             }

@@ -146,6 +146,7 @@ namespace MultiPlug.Ext.Projector
                                 Events.Add(m_LogService.Event);
                                 Apps.ForEach(e => { Events.AddRange(e.Properties.Events); });
                                 Events.Add(Discovery.Properties.StartDeviceDiscovery);
+                                Events.Add(OnBtnEvent);
                                 return Events;
                         }
                         

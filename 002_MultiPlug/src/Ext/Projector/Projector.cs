@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 
 using MultiPlug.Base.Exchange;
 using MultiPlug.Extension.Core;
 using MultiPlug.Extension.Projector.Views.Assets;
 using MultiPlug.Ext.Projector.Views.Settings;
-using MultiPlug.Extension.Core.Templates.Server.Views.Controllers;
-using MultiPlug.Extension.Core.Status;
 
-using MultiPlug.Extension.Core.Exchange;
 using MultiPlug.Extension.Core.Views;
 
 namespace MultiPlug.Ext.Projector
@@ -99,6 +97,22 @@ namespace MultiPlug.Ext.Projector
                 public void Load(Models.Load.Root config)
                 {
                         m_LoadQ.Add(config);
+                }
+
+                /// <summary>
+                /// Reads each stored entry as what Save wrote; Initialise applies them.
+                /// </summary>
+                public override void Load(KeyValuesJson[] config)
+                {
+                        foreach (var Entry in config)
+                        {
+                                Load(JsonConvert.DeserializeObject<Models.Load.Root>(Entry.Values));
+                        }
+                }
+
+                public override void OnUnhandledException(System.UnhandledExceptionEventArgs args)
+                {
+                        Core.Instance.LogAppendLine(args.ExceptionObject.ToString());
                 }
 
                 public override object Save()

@@ -1,7 +1,5 @@
 using MultiPlug.Base.Attribute;
 using MultiPlug.Base.Http;
-using MultiPlug.Base.Http.Get;
-using MultiPlug.Base.Http.Get.Tags;
 using Res = MultiPlug.Ext.Projector.Properties.Resources;
 
 namespace MultiPlug.Extension.Projector.Views.Assets
