@@ -167,6 +167,10 @@ namespace Tests
             Assert.NotEqual(New.Guid, Shown.Template.Key);
             Assert.Equal("<h1>Bye</h1>", Shown.Template.Value);
 
+            var Elsewhere = Path.Combine(Path.GetTempPath(), New.Guid, "index.cshtml");
+            PostDashboard(new DynamicAppData { Guid = New.Guid, LocalPath = Elsewhere }, "<h1>Elsewhere</h1>");
+            Assert.False(File.Exists(Elsewhere));
+
             Call(Settings, "dashboard/delete", "Get", Page("id", New.Guid));
             Assert.DoesNotContain(Core.Instance.Apps, a => a.Id.ToString() == New.Guid);
         }

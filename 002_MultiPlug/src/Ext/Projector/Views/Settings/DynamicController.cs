@@ -107,6 +107,13 @@ namespace MultiPlug.Ext.Projector.Views.Settings
 
                         var hasDashboardSourceUpdated = "";
 
+                        // The file is kept inside the dashboards folder, where Get places a new one.
+                        var dashboardsDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dashboards")) + Path.DirectorySeparatorChar;
+                        if (!Path.GetFullPath(localpath.Value).StartsWith(dashboardsDir, StringComparison.Ordinal))
+                        {
+                                return new Response { StatusCode = System.Net.HttpStatusCode.BadRequest };
+                        }
+
                         var dashboardDir = Path.GetDirectoryName(localpath.Value);
 
                         if (!Directory.Exists(dashboardDir))
