@@ -28,13 +28,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Calls a view's controller as the host does: found by its route, with its Context set.
+        /// Calls a view's controller as the host does: found by its route, with its Context set; null
+        /// when it has no such method.
         /// </summary>
         static Response Call(ViewBase theView, string theRoute, string theMethod, ContextPost theContext, params object[] theArgs)
         {
             var Controller = theView.Controllers.First(c => c.GetType().GetCustomAttribute<RouteAttribute>().Route == theRoute);
             Controller.Context = theContext;
-            return (Response)Controller.GetType().GetMethod(theMethod).Invoke(Controller, theArgs);
+            return (Response)Controller.GetType().GetMethod(theMethod)?.Invoke(Controller, theArgs);
         }
 
         /// <summary>
@@ -136,7 +137,7 @@ namespace Tests
                 Assert.Contains(Home.Devices, d => d.Guid == Guid && d.App == "http://127.0.0.1:8080/second" && d.AutoConnect);
                 Assert.Contains("Connected to chromecast", Home.Log);
 
-                Call(Settings, "device/delete", "Get", Page("id", Guid));
+                Call(Settings, "device/delete", "Post", Page("id", Guid));
                 Device.Expect("STOP");
                 Assert.DoesNotContain(Core.Instance.ChromecastDevices, d => d.Guid == Guid);
             }
@@ -171,7 +172,8 @@ namespace Tests
             PostDashboard(new DynamicAppData { Guid = New.Guid, LocalPath = Elsewhere }, "<h1>Elsewhere</h1>");
             Assert.False(File.Exists(Elsewhere));
 
-            Call(Settings, "dashboard/delete", "Get", Page("id", New.Guid));
+            Assert.Null(Call(Settings, "dashboard/delete", "Get", Page("id", New.Guid)));
+            Call(Settings, "dashboard/delete", "Post", Page("id", New.Guid));
             Assert.DoesNotContain(Core.Instance.Apps, a => a.Id.ToString() == New.Guid);
         }
 

@@ -6,7 +6,7 @@ namespace MultiPlug.Ext.Projector.Views.Settings
         [MultiPlug.Base.Attribute.Route("device/delete")]
         class DeviceDeleteController : Controller
         {
-                public Response Get()
+                public Response Post()
                 {
                         var deviceId = Context.QueryString.First(q => q.Key == "id");
 

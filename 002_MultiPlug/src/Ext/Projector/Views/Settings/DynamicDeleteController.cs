@@ -7,7 +7,7 @@ namespace MultiPlug.Ext.Projector.Views.Settings
         [MultiPlug.Base.Attribute.Route("dashboard/delete")]
         class DynamicDeleteController : Controller
         {
-                public Response Get()
+                public Response Post()
                 {
                         DynamicApp webapp = null;
 
