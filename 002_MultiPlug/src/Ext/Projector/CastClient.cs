@@ -193,6 +193,11 @@ namespace MultiPlug.Ext.Projector
 
         public void Connect()
         {
+            if (m_client == null)
+            {
+                m_client = new ChromeCastClient();
+                m_client.ConnectedChanged += ChromeCastClient_Connected;
+            }
             if (!m_client.Connected)
             {
                 Task.Run(() => { return m_client.ConnectChromecast(Properties.DeviceUri); });
