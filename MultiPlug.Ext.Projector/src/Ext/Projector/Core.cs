@@ -69,16 +69,16 @@ namespace MultiPlug.Ext.Projector
                         Subscriptions.Add(new Subscription { Id = "DEF", Guid = "f85c813a-cec9-49c8-9ca6-300547b40273" });        
 
 
-                        var Btnity = new CEventableRouteON();
+                        var ButtonEventHelper = new CEventableRouteON();
 
 
 
-                        var Btnity2 = new CRoute(Btnity);
+                        var ButtonRoute = new CRoute(ButtonEventHelper);
 
                         
                         OnBtnEvent = new Event() { Id = "e739e491858c",
                                 Guid = "4050df1f-40fd-4ca8-b37b-823356a3c72f",
-                                Object = Btnity,
+                                Object = ButtonEventHelper,
                                 Description = "System Event: Button ON"
                         };
 
@@ -86,7 +86,7 @@ namespace MultiPlug.Ext.Projector
                         {
                                 Id = "7899999",
                                 Guid = "bfc226ab-9136-459d-bc07-b861877261c2",
-                                Object = Btnity2,
+                                Object = ButtonRoute,
                         };
                         Subscriptions.Add(OnBtnSub);
 
@@ -94,7 +94,7 @@ namespace MultiPlug.Ext.Projector
                         {
                                 Id = "7899998",
                                 Guid = "a25a8db0-d659-4431-80af-b8e404102d25",
-                                Object = Btnity2
+                                Object = ButtonRoute
                         };
                         Subscriptions.Add(OffBtnSub);
                 }
