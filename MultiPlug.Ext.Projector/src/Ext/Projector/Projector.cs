@@ -25,7 +25,7 @@ namespace MultiPlug.Ext.Projector
                 public Projector()
                 {
                         Core.Instance.EventsUpdated += CoreEventsUpdated;
-                        Core.Instance.SubscriptionsUpdated += Instance_SubscriptionsUpdated; ;
+                        Core.Instance.SubscriptionsUpdated += Instance_SubscriptionsUpdated;
                         Core.Instance.WebAppsUpdated += OnWebAppsUpdated;
                 }
 
