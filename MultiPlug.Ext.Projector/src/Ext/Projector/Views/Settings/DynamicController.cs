@@ -81,12 +81,10 @@ namespace MultiPlug.Ext.Projector.Views.Settings
 
                 public Response Post()
                 {
-                        var fData = Context.FormData;
-
                         string GUIDPattern = @"\[(.*?)\]";
 
                         List<KeyValuePair<MatchCollection, string>> Matches = new List<KeyValuePair<MatchCollection, string>>();
-                        foreach (var form in fData)
+                        foreach (var form in Context.FormData)
                         {
                                 MatchCollection m = Regex.Matches(form.Key, GUIDPattern);
                                 if (m.Count > 0)
