@@ -143,8 +143,7 @@ namespace MultiPlug.Ext.Projector
             // client, and so that a new controller is made and the app launched on the next
             // connect.
             _controller = null;
-            m_client = new ChromeCastClient();
-            m_client.ConnectedChanged += ChromeCastClient_Connected;
+            NewClient();
             Core.Instance.LogAppendLine("Paired to " + Properties.Name);
             Task.Run(() => TryConnect());
         }
@@ -160,8 +159,7 @@ namespace MultiPlug.Ext.Projector
             {
                 if (m_client == null)
                 {
-                    m_client = new ChromeCastClient();
-                    m_client.ConnectedChanged += ChromeCastClient_Connected;
+                    NewClient();
                 }
                 if (!m_client.Connected)
                 {
@@ -195,8 +193,7 @@ namespace MultiPlug.Ext.Projector
         {
             if (m_client == null)
             {
-                m_client = new ChromeCastClient();
-                m_client.ConnectedChanged += ChromeCastClient_Connected;
+                NewClient();
             }
             if (!m_client.Connected)
             {
@@ -216,6 +213,15 @@ namespace MultiPlug.Ext.Projector
                     m_client.Connected = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// Makes a new client with the connect handler attached.
+        /// </summary>
+        private void NewClient()
+        {
+            m_client = new ChromeCastClient();
+            m_client.ConnectedChanged += ChromeCastClient_Connected;
         }
 
         /// <summary>
